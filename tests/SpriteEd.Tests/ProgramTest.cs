@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 using Xunit;
 
@@ -48,6 +49,14 @@ namespace SpriteEd.Tests
 			}
 			Assert.DoesNotContain("error:", written.ToString());
 			return written.ToString();
+		}
+
+		/// <summary>
+		/// What each show command printed.
+		/// </summary>
+		protected static string[] Shows(string output)
+		{
+			return Regex.Matches(output, "(window .*\n)+(  .*\n)*").Select(match => match.Value).ToArray();
 		}
 
 		/// <summary>
