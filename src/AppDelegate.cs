@@ -84,17 +84,21 @@ namespace SpriteEd
 			return reply;
 		}
 
+		/// <summary>
+		/// Null when no window is key or the key window is not an editor.
+		/// </summary>
 		private ViewController ViewController
 		{
 			get
 			{
-				return NSApplication.SharedApplication.KeyWindow.ContentViewController as ViewController;
+				return NSApplication.SharedApplication.KeyWindow?.ContentViewController as ViewController;
 			}
 		}
 
 		[Export ("saveDocumentAs:")]
 		private void OnSaveDocumentAs (NSObject sender)
 		{
+			if (ViewController == null)	return;
 			ViewController.SaveAs();
 		}
 
@@ -102,6 +106,7 @@ namespace SpriteEd
 		private void OnSaveDocument (NSObject sender)
 		{
 			ViewController controller = ViewController;
+			if (controller == null)	return;
 			if (controller.Untitled)
 			{
 				controller.SaveAs();
@@ -125,7 +130,7 @@ namespace SpriteEd
 			{
 				try
 				{
-					FileStream stream = System.IO.File.OpenRead(openPanel.Url.Path);
+					using FileStream stream = System.IO.File.OpenRead(openPanel.Url.Path);
 					SpriteSet set = SpriteSet.Load(stream);
 					stream.Close();
 					// Each opened file gets its own new window from the Main storyboard.
@@ -148,9 +153,10 @@ namespace SpriteEd
 		private void OnRevertDocumentToSaved (NSObject sender)
 		{
 			ViewController controller = ViewController;
+			if (controller == null)	return;
 			try
 			{
-				FileStream stream = System.IO.File.OpenRead(controller.Url.Path);
+				using FileStream stream = System.IO.File.OpenRead(controller.Url.Path);
 				SpriteSet set = SpriteSet.Load(stream);
 				stream.Close();
 				controller.SpriteSet = set;
@@ -170,18 +176,21 @@ namespace SpriteEd
 		[Export ("cut:")]
 		private void OnCut (NSObject sender)
 		{
+			if (ViewController == null)	return;
 			m_copy = ViewController.CutOrCopy(true);
 		}
 
 		[Export ("copy:")]
 		private void OnCopy (NSObject sender)
 		{
+			if (ViewController == null)	return;
 			m_copy = ViewController.CutOrCopy(false);
 		}
 
 		[Export ("paste:")]
 		private void OnPaste (NSObject sender)
 		{
+			if (ViewController == null)	return;
 			// Paste does nothing until something has been cut or copied.
 			if (m_copy != null)	ViewController.Paste(m_copy);
 		}
@@ -295,7 +304,7 @@ namespace SpriteEd
 					// sits at code times the bytes per character. Other set types drop their blank
 					// sprites.
 					bool export_blank = (controller.SpriteSet.Type == SpriteSet.SetType.C64CharacterSet || controller.SpriteSet.Type == SpriteSet.SetType.MonoCharacterSet);
-					FileStream stream = System.IO.File.Create(savePanel.Url.Path);
+					using FileStream stream = System.IO.File.Create(savePanel.Url.Path);
 					StreamSpriteSet((byte b) => { stream.WriteByte(b); }, controller.SpriteSet, export_blank);
 					stream.Close();
 				}
@@ -323,7 +332,7 @@ namespace SpriteEd
 				{
 					ViewController controller = ViewController;
 					bool export_blank = (controller.SpriteSet.Type == SpriteSet.SetType.C64CharacterSet || controller.SpriteSet.Type == SpriteSet.SetType.MonoCharacterSet);
-					StreamWriter stream = System.IO.File.CreateText(savePanel.Url.Path);
+					using StreamWriter stream = System.IO.File.CreateText(savePanel.Url.Path);
 					stream.Write("sprite_data:");
 					int col = 0;
 					// Writes 8 values per byte directive, and a new directive starts each time col
@@ -369,7 +378,7 @@ namespace SpriteEd
 				{
 					ViewController controller = ViewController;
 					bool export_blank = (controller.SpriteSet.Type == SpriteSet.SetType.C64CharacterSet || controller.SpriteSet.Type == SpriteSet.SetType.MonoCharacterSet);
-					StreamWriter stream = System.IO.File.CreateText(savePanel.Url.Path);
+					using StreamWriter stream = System.IO.File.CreateText(savePanel.Url.Path);
 					stream.Write("unsigned char sprite_data[] =\n{");
 					int col = 0;
 					bool first_line = true;

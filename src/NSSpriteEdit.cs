@@ -32,6 +32,10 @@ namespace SpriteEd
 		/// </summary>
 		private uint		m_sx, m_sy;
 		private uint		m_ex, m_ey;
+		/// <summary>
+		/// True once the current point drag has taken its snapshot.
+		/// </summary>
+		private bool		m_pointsSaved;
 
 		private NSMenu		m_menu;
 
@@ -187,7 +191,7 @@ namespace SpriteEd
 		/// Call before changing m_sprite, since the copy taken here is the state Undo restores.
 		/// Also raises SpriteEdited.
 		/// </summary>
-		private void SaveUndo(string action)
+		public void SaveUndo(string action)
 		{
 			NSSpriteEditWindowDelegate d = Delegate;
 			if (d != null)
@@ -589,9 +593,10 @@ namespace SpriteEd
 				case DrawingMode.Point:
 					if (m_sprite[m_sx, m_sy] != Colour)
 					{
-						// Snapshot only when the click changes a cell. Dragged points are not
-						// snapshotted separately.
+						// Snapshot only when the click changes a cell. Dragged points share it,
+						// or take one at their first change when the click changed nothing.
 						SaveUndo("draw points");
+						m_pointsSaved = true;
 						m_sprite[m_sx, m_sy] = Colour;
 						NeedsDisplay = true;
 					}
@@ -619,6 +624,8 @@ namespace SpriteEd
 				case DrawingMode.Point:
 					if (m_sprite[m_ex, m_ey] != Colour)
 					{
+						if (!m_pointsSaved)	SaveUndo("draw points");
+						m_pointsSaved = true;
 						m_sprite[m_ex, m_ey] = Colour;
 						NeedsDisplay = true;
 					}
@@ -634,8 +641,8 @@ namespace SpriteEd
 		{
 			base.MouseUp(theEvent);
 
-			// A shape is committed only if released over the sprite.
-			if (SpritePositionFromEvent(theEvent, out m_ex, out m_ey))
+			// A shape is committed only if pressed and released over the sprite.
+			if (SpritePositionFromEvent(theEvent, out m_ex, out m_ey) && m_sx != UInt32.MaxValue)
 			{
 				switch (Mode)
 				{
@@ -672,6 +679,7 @@ namespace SpriteEd
 
 			// Reset even after a release outside the sprite, so the next drag starts clean.
 			m_sx = m_sy = m_ex = m_ey = UInt32.MaxValue;
+			m_pointsSaved = false;
 			NeedsDisplay = true;
 		}
 

@@ -123,6 +123,7 @@ namespace SpriteEd
 			Sprite copy = new Sprite(m_SpriteEdit.Sprite);
 			if (cut)
 			{
+				m_SpriteEdit.SaveUndo("cut");
 				for (uint x = 0; x < m_SpriteEdit.Sprite.Width; x++)
 				{
 					for (uint y = 0; y < m_SpriteEdit.Sprite.Height; y++)
@@ -141,6 +142,7 @@ namespace SpriteEd
 			// one copies its top-left 8x8 corner, and the rest of the target is left unchanged.
 			uint x_end = Math.Min(paste.Width, m_SpriteEdit.Sprite.Width);
 			uint y_end = Math.Min(paste.Height, m_SpriteEdit.Sprite.Height);
+			m_SpriteEdit.SaveUndo("paste");
 			for (uint x = 0; x < x_end; x++)
 			{
 				for (uint y = 0; y < y_end; y++)
@@ -166,7 +168,7 @@ namespace SpriteEd
 				Url = savePanel.Url;
 				try
 				{
-					FileStream stream = System.IO.File.Create(Url.Path);
+					using FileStream stream = System.IO.File.Create(Url.Path);
 					SpriteSet.Save(stream);
 					stream.Close();
 					saved = true;
@@ -189,7 +191,7 @@ namespace SpriteEd
 				// Save returns false without a URL, so untitled documents must go through SaveAs.
 				if (Url != null)
 				{
-					FileStream stream = System.IO.File.Create(Url.Path);
+					using FileStream stream = System.IO.File.Create(Url.Path);
 					SpriteSet.Save(stream);
 					stream.Close();
 					saved = true;
