@@ -562,7 +562,7 @@ namespace SpriteEd
 		/// </summary>
 		private bool SpritePositionFromEvent(NSEvent theEvent, out uint x, out uint y)
 		{
-			bool flag = false;
+			bool inside = false;
             
 			CGPoint p = ConvertPointFromView(theEvent.LocationInWindow, null);
 			x = (uint)p.X / BlockSizeX;
@@ -570,7 +570,7 @@ namespace SpriteEd
 			if (x < m_sprite.Width
 				&& y < m_sprite.Height)
 			{
-				flag = true;
+				inside = true;
 			}
 			else
 			{
@@ -578,7 +578,7 @@ namespace SpriteEd
 				y = UInt32.MaxValue;
 			}
             
-			return flag;
+			return inside;
 		}
         
 		public override void MouseDown(NSEvent theEvent)
@@ -687,12 +687,12 @@ namespace SpriteEd
 		{
 			SaveUndo("flip horizontal");
 			// Menu transforms read from this copy so cells already moved are not read again.
-			Sprite where = new Sprite(m_sprite);
+			Sprite original = new Sprite(m_sprite);
 			for (uint y = 0; y < m_sprite.Height; y++)
             {
 				for (uint x = 0; x < m_sprite.Width; x++)
 				{
-					m_sprite[m_sprite.Width - x - 1, y] = where[x, y];
+					m_sprite[m_sprite.Width - x - 1, y] = original[x, y];
 				}
 			}
 
@@ -702,12 +702,12 @@ namespace SpriteEd
 		private void OnMenuFlipVertical(object sender, EventArgs e)
 		{
 			SaveUndo("flip vertical");
-			Sprite where = new Sprite(m_sprite);
+			Sprite original = new Sprite(m_sprite);
 			for (uint y = 0; y < m_sprite.Height; y++)
             {
 				for (uint x = 0; x < m_sprite.Width; x++)
 				{
-					m_sprite[x, y] = where[x, m_sprite.Height - y - 1];
+					m_sprite[x, y] = original[x, m_sprite.Height - y - 1];
                 }
             }
 
@@ -717,14 +717,14 @@ namespace SpriteEd
 		private void OnMenuScrollUp(object sender, EventArgs e)
 		{
 			SaveUndo("scroll up");
-			Sprite where = new Sprite(m_sprite);
+			Sprite original = new Sprite(m_sprite);
 			for (uint y = 0; y < m_sprite.Height; y++)
             {
 				for (uint x = 0; x < m_sprite.Width; x++)
 				{
 					// Wraps, so the top row moves to the bottom. E.g. height 8: row 0 takes row 1,
 					// and row 7 takes row 0.
-					m_sprite[x, y] = where[x, (y + 1) % m_sprite.Height];
+					m_sprite[x, y] = original[x, (y + 1) % m_sprite.Height];
                 }
             }
 			NeedsDisplay = true;
@@ -733,12 +733,12 @@ namespace SpriteEd
 		private void OnMenuScrollDown(object sender, EventArgs e)
 		{
 			SaveUndo("scroll down");
-			Sprite where = new Sprite(m_sprite);
+			Sprite original = new Sprite(m_sprite);
 			for (uint y = 0; y < m_sprite.Height; y++)
             {
 				for (uint x = 0; x < m_sprite.Width; x++)
 				{
-					m_sprite[x, (y + 1) % m_sprite.Height] = where[x, y];
+					m_sprite[x, (y + 1) % m_sprite.Height] = original[x, y];
                 }
             }
 			NeedsDisplay = true;
@@ -747,12 +747,12 @@ namespace SpriteEd
 		private void OnMenuScrollLeft(object sender, EventArgs e)
 		{
 			SaveUndo("scroll left");
-			Sprite where = new Sprite(m_sprite);
+			Sprite original = new Sprite(m_sprite);
 			for (uint y = 0; y < m_sprite.Height; y++)
             {
 				for (uint x = 0; x < m_sprite.Width; x++)
 				{
-					m_sprite[x, y] = where[(x + 1) % m_sprite.Width, y];
+					m_sprite[x, y] = original[(x + 1) % m_sprite.Width, y];
                 }
             }
 
@@ -762,12 +762,12 @@ namespace SpriteEd
 		private void OnMenuScrollRight(object sender, EventArgs e)
 		{
 			SaveUndo("scroll right");
-			Sprite where = new Sprite(m_sprite);
+			Sprite original = new Sprite(m_sprite);
 			for (uint y = 0; y < m_sprite.Height; y++)
             {
 				for (uint x = 0; x < m_sprite.Width; x++)
 				{
-					m_sprite[(x + 1) % m_sprite.Width, y] = where[x, y];
+					m_sprite[(x + 1) % m_sprite.Width, y] = original[x, y];
                 }
             }
 			NeedsDisplay = true;
@@ -780,13 +780,13 @@ namespace SpriteEd
 		private void OnMenuDropShadow(object sender, EventArgs e)
 		{
             SaveUndo("drop shadow");
-            Sprite where = new Sprite(m_sprite);
+            Sprite original = new Sprite(m_sprite);
 			// Starting at 1 keeps x - 1 and y - 1 in range.
 			for (uint y = 1; y < m_sprite.Height; y++)
 			{
 				for (uint x = 1; x < m_sprite.Width; x++)
 				{
-					if (where[x, y] == 0 && where[x - 1, y - 1] != 0)
+					if (original[x, y] == 0 && original[x - 1, y - 1] != 0)
 					{
 						m_sprite[x, y] = Colour;
 					}
@@ -803,12 +803,12 @@ namespace SpriteEd
 		private void OnMenuEdge(object sender, EventArgs e)
 		{
 			SaveUndo("edge");
-			Sprite where = new Sprite(m_sprite);
+			Sprite original = new Sprite(m_sprite);
 			for (uint y = 0; y < m_sprite.Height; y++)
             {
 				for (uint x = 0; x < m_sprite.Width; x++)
 				{
-					if (where[x, y] != 0)
+					if (original[x, y] != 0)
 					{
 						for (int sx = -1; sx < 2; sx++)
 						{
@@ -820,7 +820,7 @@ namespace SpriteEd
 								{
 									if (y + sy > -1 && y + sy < m_sprite.Height)
 									{
-										if (where[(uint)(x + sx), (uint)(y + sy)] == 0)
+										if (original[(uint)(x + sx), (uint)(y + sy)] == 0)
 										{
 											m_sprite[(uint)(x + sx), (uint)(y + sy)] = Colour;
                                         }

@@ -9,7 +9,7 @@ namespace SpriteEd
 	public partial class ViewController : NSViewController
 	{
 		// Variables
-		static int m_Untitled = 1;
+		static int m_UntitledNumber = 1;
 
 		// Outlets
 		[Outlet] private NSTextField m_CodeLabel { get; set; }
@@ -104,14 +104,14 @@ namespace SpriteEd
 			{
 				// The counter is static, so numbering is shared by all windows: the first is
 				// "Untitled" and later ones get "Untitled 2", "Untitled 3" and so on.
-				if (m_Untitled == 1)
+				if (m_UntitledNumber == 1)
 				{
 					this.View.Window.Title = "Untitled";
-					m_Untitled++;
+					m_UntitledNumber++;
 				}
 				else
 				{
-					this.View.Window.Title = string.Format("Untitled {0}", m_Untitled++);
+					this.View.Window.Title = string.Format("Untitled {0}", m_UntitledNumber++);
 				}
 			}
 		}
