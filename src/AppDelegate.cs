@@ -223,7 +223,7 @@ namespace SpriteEd
 			// Every one of the 256 slots is visited, so the byte index n never wraps. Blank
 			// sprites are skipped unless export_blank is set, which shifts the offsets of the
 			// sprites after them.
-			for (uint n = 0; n < 256; n++)
+			for (uint n = 0; n < set.Size; n++)
 			{
 				Sprite sprite = set[(byte)n];
 				if (export_blank || !IsSpriteBlank(sprite))

@@ -67,8 +67,7 @@ namespace SpriteEd
             {
                 throw new EndOfStreamException("String length exceeds the file size");
             }
-            int len = (int)size;
-            byte[] d = new byte[len];
+            byte[] d = new byte[size];
             s.Read(d, 0, d.Length);
             return Encoding.UTF8.GetString(d);
         }
