@@ -61,7 +61,7 @@ namespace SpriteEd
 			this.m_WidthStepper.IntValue = width;
 			this.m_HeightStepper.IntValue = height;
 			OnWidthStepper(this.m_WidthStepper);
-			OnHeightStepper(this.m_WidthStepper);
+			OnHeightStepper(this.m_HeightStepper);
 		}
 
 		/// <summary>
