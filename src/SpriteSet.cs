@@ -30,7 +30,7 @@ namespace SpriteEd
         private const uint MAGIC = 0x5D75547D;
         private Sprite[] m_sprite;
 
-        public SpriteSet.SetType Type
+        public SetType Type
         {
             get;
             private set;
@@ -124,7 +124,7 @@ namespace SpriteEd
 
                 SpriteSet set;
                 
-                SpriteSet.SetType type = (SpriteSet.SetType)Util.ReadUint(s);
+                SetType type = (SetType)Util.ReadUint(s);
                 Palette palette = Palette.Load(s);
                 uint width = Util.ReadUint(s);
                 uint height = Util.ReadUint(s);

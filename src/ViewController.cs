@@ -44,8 +44,8 @@ namespace SpriteEd
 			}
 		}
 
-		private Foundation.NSUrl m_Url;
-		public Foundation.NSUrl Url
+		private NSUrl m_Url;
+		public NSUrl Url
 		{
 			get
 			{
